@@ -1,0 +1,12 @@
+namespace SpaceWash.Messages
+{
+    /// <summary>
+    /// Tone a message is delivered in.
+    /// </summary>
+    public enum SpeechTone
+    {
+        Neutral,
+        Kind,
+        Angry,
+    }
+}

@@ -1,0 +1,12 @@
+namespace SpaceWash.Ships
+{
+    /// <summary>
+    /// Result of an order, from failed to perfect.
+    /// </summary>
+    public enum OrderOutcome
+    {
+        Failed,
+        Success,
+        Perfect
+    }
+}

@@ -1,0 +1,10 @@
+namespace SpaceWash.Tutorials
+{
+    public enum TutorialRequirement
+    {
+        None,
+        FireWater,
+        ChangePressureBothWays,
+        Jetpack
+    }
+}
