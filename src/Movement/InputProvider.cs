@@ -1,4 +1,3 @@
-using SpaceWash.NPC;
 using SpaceWash.Messages;
 using SpaceWash.Settings;
 using SpaceWash.UI;
