@@ -69,8 +69,13 @@ namespace SpaceWash.Example
             Engine.Frame();
         }
 
-        private static GameObject Find(string name) =>
-            Engine.SceneObjects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+        /// <summary>The first active object of that name; `Parent/Child` picks one under a named parent.</summary>
+        private static GameObject Find(string path)
+        {
+            string[] names = path.Split('/');
+            return Engine.SceneObjects.FirstOrDefault(o => o.activeInHierarchy && o.name == names[^1] &&
+                (names.Length == 1 || (o.transform.parent != null && o.transform.parent.name == names[0])));
+        }
 
         private static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
     }

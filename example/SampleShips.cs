@@ -132,7 +132,7 @@ namespace SpaceWash.Example
             {
                 go.AddComponent<BoxCollider>().size = size;
                 Visual(go).transform.localScale = scale;
-                go.AddComponent<IdleDirt>().Set(("_dirtinessMaxValue", 2f));
+                go.AddComponent<IdleDirt>().Set(("_dirtinessMaxValue", 1f));
             }
 
             var audio = ship.AddComponent<AudioSource>();
@@ -177,7 +177,7 @@ namespace SpaceWash.Example
             GameObject blob = Part("Blob", grime.transform, Vector3.zero);
             blob.transform.localScale = new Vector3(0.5f, 0.5f, 0.1f);
             Visual(blob);
-            grime.AddComponent<ScalbleDirt>().Set(("_dirtinessMaxValue", 2f), ("_scallableObject", blob.transform));
+            grime.AddComponent<ScalbleDirt>().Set(("_dirtinessMaxValue", 1f), ("_scallableObject", blob.transform));
 
             // An oil film painted clean through its mask, across the hull's front.
             GameObject film = Part("OilFilm", dirt.transform, new Vector3(0f, 0.8f, front));
@@ -208,7 +208,7 @@ namespace SpaceWash.Example
             puddleVisual.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
             puddleVisual.transform.localScale = new Vector3(0.4f, 0.4f, 1f);
             Visual(puddleVisual);
-            puddle.AddComponent<IdleDirt>().Set(("_dirtinessMaxValue", 2f));
+            puddle.AddComponent<IdleDirt>().Set(("_dirtinessMaxValue", 1f));
             dirt.AddComponent<DirtSpawner>().Set(
                 ("_spawnSurface", deckCollider),
                 ("_dirtParent", Part("SpawnedDirt", dirt.transform, Vector3.zero).transform),

@@ -39,7 +39,8 @@ namespace UnityEngine
                 {
                     if (!selectable.enabled) continue;
                     bool on = selectable.IsInteractable();
-                    string choice = selectable is TMP_Dropdown d && d.value < d.options.Count ? $", shows {d.options[d.value].text}" : "";
+                    string choice = selectable is TMP_Dropdown d && d.value < d.options.Count ? $", shows {d.options[d.value].text}"
+                        : selectable is Toggle toggle ? (toggle.isOn ? ", on" : ", off") : "";
                     s.AppendLine($"button {go.name}: {(on ? "interactable" : "not interactable")}, tint {Rgba(on ? selectable.colors.normalColor : selectable.colors.disabledColor)}{choice}");
                 }
             }
