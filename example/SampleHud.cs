@@ -97,7 +97,7 @@ namespace SpaceWash.Example
                 ("_values", values),
                 ("_continueButton", continueButton),
                 ("_buttonText", continueButton.GetComponentInChildren<TMP_Text>()));
-            // _days, _campaign, _statistics: wired in BuildSampleShips.
+            // _days, _statistics: wired in BuildSampleShips; _campaign in BuildSampleTutorial.
 
             // The campaign's ending choice: watch the ending or go on in endless mode.
             GameObject choice = Ui.Panel("EndingChoice", canvas, false);
@@ -108,7 +108,7 @@ namespace SpaceWash.Example
                 ("_watchButton", Ui.Button("WatchButton", choicePanel.transform, "Смотреть", new Vector2(-150f, -50f))),
                 ("_endlessButton", Ui.Button("EndlessButton", choicePanel.transform, "Бесконечный режим", new Vector2(150f, -50f))),
                 ("_input", _input));
-            // _campaign: wired in BuildSampleShips.
+            // _campaign: wired in BuildSampleTutorial.
         }
     }
 }

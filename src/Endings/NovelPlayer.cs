@@ -12,14 +12,15 @@ namespace SpaceWash.Endings
         public int CurrentFrameIndex { get; private set; }
         public bool IsTyping => _text.maxVisibleCharacters < _characters;
 
-        private void Start()
+        private System.Collections.IEnumerator Start()
         {
             Cursor.lockState = CursorLockMode.None; Cursor.visible = true;
             // With no handed-over novel the scene plays its default one, so it can be run
             // directly.
             _novel = EndingPlaybackContext.Take(); if (_novel == null) _novel = _defaultNovel;
-            // With nothing to show the scene goes straight back to the menu.
-            if (_novel == null || _novel.Frames == null || _novel.Frames.Length == 0) { ReturnToMenu(); return; }
+            // With nothing to show the scene goes back to the menu once the loading screen that
+            // brought it here is done (a load is refused while one runs).
+            if (_novel == null || _novel.Frames == null || _novel.Frames.Length == 0) { while (SceneTransition.IsLoading) yield return null; ReturnToMenu(); yield break; }
             ShowFrame();
         }
         private void Update()

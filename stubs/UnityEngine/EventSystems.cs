@@ -51,7 +51,8 @@ namespace UnityEngine.EventSystems
         public static EventSystem current => enabledSystems.FirstOrDefault(e => e);
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        public bool IsPointerOverGameObject() => Mouse.current != null && GraphicRaycaster.ScreenHits(Mouse.current.position.ReadValue()).Count > 0;
+        // As of the UI module's last pass, before anything that pass clicked changed the UI.
+        public bool IsPointerOverGameObject() => InputSystemUIInputModule.pointerOver;
 
         void OnEnable() => enabledSystems.Add(this);
         void OnDisable() => enabledSystems.Remove(this);
@@ -113,17 +114,19 @@ namespace UnityEngine.InputSystem.UI
     public partial class InputSystemUIInputModule : MonoBehaviour
     {
         public void AssignDefaultActions() { }
+        internal static bool pointerOver;
 
         // A left press over a screen-space canvas clicks the nearest click handler at or above the top-most target.
         internal static void Process()
         {
             var system = EventSystem.current;
             var mouse = Mouse.current;
-            if (system == null || mouse == null || !mouse.leftButton.wasPressedThisFrame
-                || system.GetComponent<InputSystemUIInputModule>() is not { isActiveAndEnabled: true }) return;
+            pointerOver = false;
+            if (system == null || mouse == null || system.GetComponent<InputSystemUIInputModule>() is not { isActiveAndEnabled: true }) return;
             var point = mouse.position.ReadValue();
             var hits = GraphicRaycaster.ScreenHits(point);
-            if (hits.Count == 0) return;
+            pointerOver = hits.Count > 0;
+            if (hits.Count == 0 || !mouse.leftButton.wasPressedThisFrame) return;
             var target = ExecuteEvents.GetEventHandler<IPointerClickHandler>(hits[0].gameObject);
             var e = new PointerEventData(system) { position = point, pointerPress = target, pointerPressRaycast = hits[0] };
             ExecuteEvents.Execute(target, e, ExecuteEvents.pointerClickHandler);

@@ -8,12 +8,12 @@ namespace SpaceWash.Tests
 {
     public static class Play
     {
-        private static readonly string PrefsPath = Path.Combine(Path.GetTempPath(), $"spacewash-tests-{Environment.ProcessId}.txt");
+        private static readonly string PrefsPath = Path.Combine(Path.GetTempPath(), $"spacewash-tests-{System.Environment.ProcessId}.txt");
 
         /// <summary>Starts the engine in the scene with no saved settings or progress.</summary>
         public static void Start(string scene, bool keepProgress = false)
         {
-            Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
+            System.Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
             if (!keepProgress) PlayerPrefs.DeleteAll();
             Program.Start(scene);
         }
