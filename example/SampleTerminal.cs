@@ -30,6 +30,7 @@ namespace SpaceWash.Example
             // The order cards, one per ship at a dock.
             GameObject cards = Ui.Object("OrderCards", rect, new Vector2(-400f, 0f), new Vector2(700f, 900f));
             Ui.Text("OrdersTitle", cards.transform, "ЗАКАЗЫ", new Vector2(0f, 420f));
+            cards.AddComponent<CardColumn>();
             _days.GetComponent<ShipSpawner>().Set(("_clientsPlaceHolder", cards.transform), ("_order", BuildOrderCardPrefab()));
 
             // The six upgrades, each a row: its description, its buy button with the price, and its level bar beside it.
@@ -75,6 +76,20 @@ namespace SpaceWash.Example
                 ("graphicRaycaster", terminal.GetComponent<GraphicRaycaster>()),
                 ("canvasRect", rect),
                 ("screenLayer", (LayerMask)(1 << TerminalLayer)));
+        }
+
+        /// <summary>Stacks the order cards top down, as a VerticalLayoutGroup does in the Unity project (the stand-in has none).</summary>
+        private sealed class CardColumn : MonoBehaviour
+        {
+            private void LateUpdate()
+            {
+                float y = 230f;
+                foreach (SpaceShipOrderPlacer card in GetComponentsInChildren<SpaceShipOrderPlacer>())
+                {
+                    ((RectTransform)card.transform).anchoredPosition = new Vector2(0f, y);
+                    y -= 320f;
+                }
+            }
         }
 
         /// <summary>The order card: customer, transport, time left and cleanliness, with the Send button.</summary>
