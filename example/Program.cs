@@ -22,6 +22,7 @@ namespace SpaceWash.Example
         {
             Scenes.Register();
             Engine.Start(scene);
+            Engine.Frame(); // the player's first frame, before anything is shown
         }
 
         /// <summary>Plays one command line; false once the player quits.</summary>
