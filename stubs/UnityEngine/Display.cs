@@ -9,20 +9,21 @@ namespace UnityEngine
 {
     public static partial class Display
     {
+        private static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
+
         public static string Describe()
         {
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             var s = new StringBuilder();
-            s.AppendLine($"scene: {SceneManager.GetActiveScene().name}");
-            s.AppendLine($"cursor: {(Cursor.lockState == CursorLockMode.Locked ? "locked" : "free")}, {(Cursor.visible ? "visible" : "hidden")}");
+            s.AppendLine(Invariant, $"scene: {SceneManager.GetActiveScene().name}");
+            s.AppendLine(Invariant, $"cursor: {(Cursor.lockState == CursorLockMode.Locked ? "locked" : "free")}, {(Cursor.visible ? "visible" : "hidden")}");
             Camera camera = Camera.main;
             if (camera != null)
             {
                 Vector3 p = camera.transform.position, e = camera.transform.eulerAngles;
-                s.AppendLine($"camera: position ({p.x:0.00}, {p.y:0.00}, {p.z:0.00}), yaw {Mathf.Repeat(e.y, 360f):0.0}, pitch {(e.x > 180f ? 360f - e.x : -e.x):0.0}, fov {camera.fieldOfView:0.0}");
+                s.AppendLine(Invariant, $"camera: position ({p.x:0.00}, {p.y:0.00}, {p.z:0.00}), yaw {Mathf.Repeat(e.y, 360f):0.0}, pitch {(e.x > 180f ? 360f - e.x : -e.x):0.0}, fov {camera.fieldOfView:0.0}");
             }
             Material sky = RenderSettings.skybox;
-            if (sky != null && sky.HasProperty("_Rotation")) s.AppendLine($"skybox: rotation {sky.GetFloat("_Rotation"):0.0}");
+            if (sky != null && sky.HasProperty("_Rotation")) s.AppendLine(Invariant, $"skybox: rotation {sky.GetFloat("_Rotation"):0.0}");
             foreach (GameObject go in Engine.SceneObjects)
             {
                 if (!go.activeInHierarchy || Hidden(go.transform)) continue;
@@ -31,21 +32,21 @@ namespace UnityEngine
                     if (!text.enabled) continue;
                     string shown = text.GetParsedText();
                     if (shown.Length > text.maxVisibleCharacters) shown = shown.Substring(0, Mathf.Max(0, text.maxVisibleCharacters));
-                    s.AppendLine($"text {go.name}: {shown.Replace("\n", " / ")}");
+                    s.AppendLine(Invariant, $"text {go.name}: {shown.Replace("\n", " / ")}");
                 }
                 foreach (Image image in go.GetComponents<Image>())
-                    if (image.enabled) s.AppendLine($"image {go.name}: color {Rgba(image.color)}, fill {image.fillAmount:0.00}");
+                    if (image.enabled) s.AppendLine(Invariant, $"image {go.name}: color {Rgba(image.color)}, fill {image.fillAmount:0.00}");
                 foreach (Selectable selectable in go.GetComponents<Selectable>())
                 {
                     if (!selectable.enabled) continue;
                     bool on = selectable.IsInteractable();
                     string choice = selectable is TMP_Dropdown d && d.value < d.options.Count ? $", shows {d.options[d.value].text}"
                         : selectable is Toggle toggle ? (toggle.isOn ? ", on" : ", off") : "";
-                    s.AppendLine($"button {go.name}: {(on ? "interactable" : "not interactable")}, tint {Rgba(on ? selectable.colors.normalColor : selectable.colors.disabledColor)}{choice}");
+                    s.AppendLine(Invariant, $"button {go.name}: {(on ? "interactable" : "not interactable")}, tint {Rgba(on ? selectable.colors.normalColor : selectable.colors.disabledColor)}{choice}");
                 }
             }
             foreach ((AudioSource source, string clip, float level) in AudioHost.Playing())
-                s.AppendLine($"sound {source.name}: {clip}, level {level:0.00}");
+                s.AppendLine(Invariant, $"sound {source.name}: {clip}, level {level:0.00}");
             return s.ToString();
         }
 
@@ -57,6 +58,6 @@ namespace UnityEngine
             return false;
         }
 
-        private static string Rgba(Color c) => $"({c.r:0.00}, {c.g:0.00}, {c.b:0.00}, {c.a:0.00})";
+        private static string Rgba(Color c) => string.Create(Invariant, $"({c.r:0.00}, {c.g:0.00}, {c.b:0.00}, {c.a:0.00})");
     }
 }
