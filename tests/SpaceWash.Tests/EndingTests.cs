@@ -14,11 +14,6 @@ namespace SpaceWash.Tests
     {
         private static DayManager Days => Play.Find<DayManager>();
 
-        private static void Shows(string screen, params string[] lines)
-        {
-            foreach (string line in lines) Assert.Contains(line, screen);
-        }
-
         private static int Count(string screen, string line) => screen.Split(line).Length - 1;
 
         // Shifts pass quickly through the game's objects: each day ends at once and each docked order is sent dirty.
@@ -55,20 +50,20 @@ namespace SpaceWash.Tests
         public void FourthShiftReportUnlocksTheChosenEndingToWatchOrGoOnEndlessly()
         {
             Play.Start("SampleScene");
-            Shows(PlayUntilReport(4, 30f), "text ContinueButtonText: Выбрать продолжение");
-            Shows(Play.Do("click ContinueButton"), "text EndingChoiceTitle: Открыта концовка «Своё дело»");
+            Play.Shows(PlayUntilReport(4, 30f), "text ContinueButtonText: Выбрать продолжение");
+            Play.Shows(Play.Do("click ContinueButton"), "text EndingChoiceTitle: Открыта концовка «Своё дело»");
             Assert.True(EndingProgress.IsUnlocked("own-business"));
-            Shows(Play.Do("click WatchButton\nwait 2.5"), "scene: EndingA", "Смены позади");
+            Play.Shows(Play.Do("click WatchButton\nwait 2.5"), "scene: EndingA", "Смены позади");
 
             Play.Start("SampleScene");
             PlayUntilReport(4, 0f);
-            Shows(Play.Do("click ContinueButton"), "«Долгая смена»");
+            Play.Shows(Play.Do("click ContinueButton"), "«Долгая смена»");
             int accepted = Play.Find<CampaignEndings>().TotalAccepted;
             Assert.DoesNotContain("EndingChoiceTitle", Play.Do("click EndlessButton"));
-            Shows(PlayUntilReport(5, 0f), "text ShiftReportTitle: Смена 5 завершена", "text ContinueButtonText: Продолжить");
+            Play.Shows(PlayUntilReport(5, 0f), "text ShiftReportTitle: Смена 5 завершена", "text ContinueButtonText: Продолжить");
             Assert.InRange(Days.SelectedConfigurationDayNumber, 2, 4);
             Assert.Equal(accepted, Play.Find<CampaignEndings>().TotalAccepted);
-            Shows(Play.Do("click ContinueButton"), "text DayText: ДЕНЬ 6");
+            Play.Shows(Play.Do("click ContinueButton"), "text DayText: ДЕНЬ 6");
         }
 
         [Fact]
@@ -76,19 +71,19 @@ namespace SpaceWash.Tests
         {
             Play.Start("EndingA");
             string screen = Play.Do("wait 0.2");
-            Shows(screen, "text Speaker: Диспетчер", "text NovelText: Непростые");
+            Play.Shows(screen, "text Speaker: Диспетчер", "text NovelText: Непростые");
             Assert.DoesNotContain("заработать.", screen);
-            Shows(Play.Do("tap space"), "text NovelText: Непростые выдались смены. Клиентов мало, а репутацию ещё предстоит заработать.");
-            Shows(Play.Do("tap mouse-left\nwait 0.1"), "text NovelText: Вы сма");
-            Shows(Play.Do("tap enter\ntap enter\ntap enter"), "text NovelText: Отдохните. Корабли никуда не денутся.");
-            Shows(Play.Do("tap space\nwait 2.5"), "scene: MainMenu");
+            Play.Shows(Play.Do("tap space"), "text NovelText: Непростые выдались смены. Клиентов мало, а репутацию ещё предстоит заработать.");
+            Play.Shows(Play.Do("tap mouse-left\nwait 0.1"), "text NovelText: Вы сма");
+            Play.Shows(Play.Do("tap enter\ntap enter\ntap enter"), "text NovelText: Отдохните. Корабли никуда не денутся.");
+            Play.Shows(Play.Do("tap space\nwait 2.5"), "scene: MainMenu");
         }
 
         [Fact]
         public void MainMenuStartLoadsTheGameAndQuitEndsTheProgram()
         {
             Play.Start("MainMenu");
-            Shows(Play.Do("click StartButton\nwait 3"), "scene: SampleScene", "text DayText: ДЕНЬ 1");
+            Play.Shows(Play.Do("click StartButton\nwait 3"), "scene: SampleScene", "text DayText: ДЕНЬ 1");
             Play.Start("MainMenu");
             Assert.False(Program.Command("click QuitButton"));
             Assert.True(Engine.QuitRequested);
@@ -99,16 +94,16 @@ namespace SpaceWash.Tests
         {
             Play.Start("MainMenu");
             string screen = Play.Do("click AlbumButton");
-            Shows(screen, "text UnlockedCountText: Открыто 0 из 3");
+            Play.Shows(screen, "text UnlockedCountText: Открыто 0 из 3");
             Assert.Equal(3, Count(screen, "text CardTitle: Не открыто"));
             Assert.DoesNotContain("UnlockedCountText", Play.Do("tap escape"));
             EndingProgress.Unlock("legend");
 
             Play.Start("MainMenu", keepProgress: true);
-            Shows(Play.Do("click AlbumButton"), "text UnlockedCountText: Открыто 1 из 3", "text CardTitle: Легенда станции\ntext CardStatus: Концовка открыта",
+            Play.Shows(Play.Do("click AlbumButton"), "text UnlockedCountText: Открыто 1 из 3", "text CardTitle: Легенда станции\ntext CardStatus: Концовка открыта",
                 "button CardWatchButton: interactable, tint (1.00, 1.00, 1.00, 1.00)\ntext CardWatchButtonText: Смотреть");
             Assert.DoesNotContain("UnlockedCountText", Play.Do("click AlbumCloseButton"));
-            Shows(Play.Do("click AlbumButton\nclick EndingCard_legend/CardWatchButton\nwait 2.5"), "scene: EndingA", "Четыре смены");
+            Play.Shows(Play.Do("click AlbumButton\nclick EndingCard_legend/CardWatchButton\nwait 2.5"), "scene: EndingA", "Четыре смены");
         }
 
         [Fact]
@@ -127,7 +122,7 @@ namespace SpaceWash.Tests
             }
             Assert.True(heldTime);
             Assert.Equal(new[] { "0%", "95%", "100%" }, shown);
-            Shows(Play.Screen(), "scene: SampleScene");
+            Play.Shows(Play.Screen(), "scene: SampleScene");
             Assert.DoesNotContain("TransitionOverlay", Play.Screen());
             Assert.Equal(1f, Time.timeScale);
         }
@@ -196,7 +191,7 @@ namespace SpaceWash.Tests
             var album = Play.Find<EndingAlbumPanel>().Set(("endings", new[] { Ending(" "), legend, Ending("legend"), silent, lost, locked, null }));
             Assert.False(album.Play(legend));
             string screen = Play.Do("click AlbumButton");
-            Shows(screen, "text UnlockedCountText: Открыто 3 из 4");
+            Play.Shows(screen, "text UnlockedCountText: Открыто 3 из 4");
             Assert.Equal(4, album.CardCount);
             Assert.Equal(2, Count(screen, "text CardStatus: Заставка пока недоступна"));
             Assert.False(album.Play(silent) || album.Play(lost) || album.Play(locked));
@@ -211,7 +206,7 @@ namespace SpaceWash.Tests
             Assert.False(SceneTransition.Load("Nowhere") || SceneTransition.IsLoading);
             Assert.True(SceneTransition.Load("EndingA"));
             Assert.False(SceneTransition.Load("SampleScene"));
-            Shows(Play.Do("wait 2.5"), "scene: EndingA");
+            Play.Shows(Play.Do("wait 2.5"), "scene: EndingA");
         }
 
         [Fact]
@@ -220,12 +215,12 @@ namespace SpaceWash.Tests
             Play.Start("MainMenu");
             EndingPlaybackContext.Set(Scenes.Endings[0].Novel);
             SceneTransition.Load("EndingA");
-            Shows(Play.Do("wait 2.5"), "Четыре смены");
+            Play.Shows(Play.Do("wait 2.5"), "Четыре смены");
             SceneTransition.Load("EndingA");
-            Shows(Play.Do("wait 2.5"), "text NovelText: Непростые");
+            Play.Shows(Play.Do("wait 2.5"), "text NovelText: Непростые");
             EndingPlaybackContext.Set(ScriptableObject.CreateInstance<NovelDefinition>());
             SceneTransition.Load("EndingA");
-            Shows(Play.Do("wait 5"), "scene: MainMenu");
+            Play.Shows(Play.Do("wait 5"), "scene: MainMenu");
         }
     }
 }

@@ -27,6 +27,12 @@ namespace SpaceWash.Tests
 
         public static string Screen() => Display.Describe();
 
+        /// <summary>Asserts that the display shows each line.</summary>
+        public static void Shows(string screen, params string[] lines)
+        {
+            foreach (string line in lines) Xunit.Assert.Contains(line, screen);
+        }
+
         public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindFirstObjectByType<T>();
     }
 }

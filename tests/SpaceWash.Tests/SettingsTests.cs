@@ -8,33 +8,28 @@ namespace SpaceWash.Tests
 {
     public class SettingsTests
     {
-        private static void AssertShows(string screen, params string[] shown)
-        {
-            foreach (string line in shown) Assert.Contains(line, screen);
-        }
-
         [Fact]
         public void EscapePausesOnSavedSettingsWhoseChangesApplyAtOnceAndLastIntoTheNextRun()
         {
             Play.Start("SampleScene");
             string screen = Play.Do("tap mouse-left\ntap escape\npress w\npress mouse-left\nlook 100 0\nwait 0.5");
-            AssertShows(screen, "text MasterValue: 100%", "text SensitivityValue: 1.0", "shows 1920 × 1080", "cursor: free, visible",
+            Play.Shows(screen, "text MasterValue: 100%", "text SensitivityValue: 1.0", "shows 1920 × 1080", "cursor: free, visible",
                 "camera: position (0.00, 1.60, 0.00), yaw 0.0");
             Assert.DoesNotContain("WaterJetAudio", screen);
             Assert.Equal(0f, Time.timeScale);
             Play.Do("release w\nrelease mouse-left");
             screen = Play.Do("set MasterSlider 0.5\nset MusicSlider 0.2\nset EffectsSlider 0.4\nwait 0.1");
-            AssertShows(screen, "text MasterValue: 50%", "sound BackgroundMusic: Music, level 0.05");
+            Play.Shows(screen, "text MasterValue: 50%", "sound BackgroundMusic: Music, level 0.05");
             Play.Do("set SensitivitySlider 2\nset ResolutionDropdown 0\nset QualityDropdown 1\nset FullscreenToggle 0\nset VsyncToggle 0\nclick ApplyButton");
             Assert.Equal((1280, 720, false, 1, 0), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.GetQualityLevel(), QualitySettings.vSyncCount));
             screen = Play.Do("tap escape\nlook 100 0\npress mouse-left\nwait 0.3");
-            AssertShows(screen, "cursor: locked, hidden", "yaw 200.0", "sound WaterJetAudio: WaterStream, level 0.20");
+            Play.Shows(screen, "cursor: locked, hidden", "yaw 200.0", "sound WaterJetAudio: WaterStream, level 0.20");
             Assert.Equal(1f, Time.timeScale);
 
             Play.Start("SampleScene", keepProgress: true);
-            AssertShows(Play.Do("tap escape"), "MasterValue: 50%", "EffectsValue: 40%", "MusicValue: 20%", "SensitivityValue: 2.0",
+            Play.Shows(Play.Do("tap escape"), "MasterValue: 50%", "EffectsValue: 40%", "MusicValue: 20%", "SensitivityValue: 2.0",
                 "shows 1280 × 720", "shows Низкое", "FullscreenToggle: interactable, tint (1.00, 1.00, 1.00, 1.00), off", "VsyncToggle: interactable, tint (1.00, 1.00, 1.00, 1.00), off");
-            AssertShows(Play.Do("click ReturnToMenuButton\nwait 2.5\nclick MenuSettingsButton"), "scene: MainMenu", "text SettingsTitle");
+            Play.Shows(Play.Do("click ReturnToMenuButton\nwait 2.5\nclick MenuSettingsButton"), "scene: MainMenu", "text SettingsTitle");
             Assert.DoesNotContain("text SettingsTitle", Play.Do("tap escape"));
         }
 
@@ -48,7 +43,7 @@ namespace SpaceWash.Tests
                 PlayerPrefs.SetInt(GameSettings.Prefix + key, value);
             PlayerPrefs.Save();
             Play.Start("MainMenu", keepProgress: true);
-            AssertShows(Play.Do("click MenuSettingsButton"), "MasterValue: 100%", "EffectsValue: 0%", "MusicValue: 100%", "SensitivityValue: 3.0",
+            Play.Shows(Play.Do("click MenuSettingsButton"), "MasterValue: 100%", "EffectsValue: 0%", "MusicValue: 100%", "SensitivityValue: 3.0",
                 "shows 640 × 360", "shows Максимальное");
             Assert.Equal(5, SettingsPanel.Instance.resolutionDropdown.options.Count);
             Assert.Equal(1f, AudioListener.volume);

@@ -20,9 +20,8 @@ namespace SpaceWash.Tests
         {
             Play.Start("SampleScene");
             UnityEngine.Random.InitState(1);
-            return Play.Do("tap mouse-left\nwait 0.5\ntap e\nwait 0.3\npress mouse-left\nwait 0.5\nrelease mouse-left\ntap e\nwait 0.3\n" +
-                "scroll 3\nscroll -1\ntap e\nwait 0.3\nlook 0 -80\nscroll 20\npress mouse-left\nwait 1.2\nrelease mouse-left\ntap e\n" +
-                "look 0 80\nwait 2\ntap e\nwait 0.3\ntap e\nwait 7");
+            DayTests.PlayDayOneTutorial();
+            return Play.Do("wait 7");
         }
 
         private static string Look(float x, float y) => FormattableString.Invariant($"look {x} {y}\n");
