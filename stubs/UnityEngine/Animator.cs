@@ -7,23 +7,12 @@ namespace UnityEngine
 
     public partial class RuntimeAnimatorController : Object { }
 
-    public partial struct AnimatorStateInfo
-    {
-        internal int full, shortName;
-        internal float time;
-        public int fullPathHash => full;
-        public int shortNameHash => shortName;
-        public float normalizedTime => time;
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == full || h == shortName; }
-    }
-
-    // State only: parameters and the state last played are kept; nothing animates.
+    // State only: bool parameters are kept; nothing animates or plays.
     public partial class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         public AnimatorUpdateMode updateMode;
         readonly Dictionary<int, bool> bools = new();
-        AnimatorStateInfo state;
 
         public static int StringToHash(string name)
         {
@@ -33,15 +22,6 @@ namespace UnityEngine
         }
         public void SetBool(int id, bool value) => bools[id] = value;
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-        public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            Play(StringToHash(stateName.Contains('.') ? stateName : "Base Layer." + stateName), layer, normalizedTime);
-            state.shortName = StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1));
-        }
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
-            state = new AnimatorStateInfo { full = stateNameHash, shortName = stateNameHash, time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime };
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
 }

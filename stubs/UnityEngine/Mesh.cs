@@ -25,18 +25,6 @@ namespace UnityEngine
             foreach (var p in _vertices) b.Encapsulate(p);
             bounds = b;
         }
-
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[_vertices.Length];
-            for (int i = 0; i + 2 < _triangles.Length; i += 3)
-            {
-                Vector3 a = _vertices[_triangles[i]], f = Vector3.Cross(_vertices[_triangles[i + 1]] - a, _vertices[_triangles[i + 2]] - a);
-                for (int k = 0; k < 3; k++) n[_triangles[i + k]] = n[_triangles[i + k]] + f;
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            _normals = n;
-        }
     }
 
     public partial class MeshFilter : Component

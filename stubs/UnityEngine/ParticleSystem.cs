@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public bool isEmitting => emitting;
         public bool isPlaying => playing && (emitting || Time.time < stoppedAt + lifetime.constant);
-        public bool isStopped => !isPlaying;
         ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) p.playing = p.emitting = true; }
         public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
@@ -61,8 +60,6 @@ namespace UnityEngine
             public bool enabled { get => s.emissionOn; set => s.emissionOn = value; }
             public MinMaxCurve rateOverTime { get => s.rate; set => s.rate = value; }
             public MinMaxCurve rateOverDistance { get => s.distanceRate; set => s.distanceRate = value; }
-            public int burstCount => s.bursts.Length;
-            public Burst GetBurst(int index) => s.bursts[index];
             public void SetBursts(Burst[] bursts) => s.bursts = (Burst[])bursts.Clone();
         }
 
@@ -71,7 +68,6 @@ namespace UnityEngine
             readonly ParticleSystem s;
             internal MainModule(ParticleSystem s) => this.s = s;
             public int maxParticles { get => s.max; set => s.max = value; }
-            public MinMaxCurve startLifetime { get => s.lifetime; set => s.lifetime = value; }
         }
 
         public partial struct SubEmittersModule
@@ -80,8 +76,6 @@ namespace UnityEngine
             internal SubEmittersModule(ParticleSystem s) => this.s = s;
             public int subEmittersCount => s.subSystems.Count;
             public ParticleSystem GetSubEmitterSystem(int index) => s.subSystems[index];
-            public ParticleSystemSubEmitterType GetSubEmitterType(int index) => s.subTypes[index];
-            public float GetSubEmitterEmitProbability(int index) => s.subChances[index];
             public void SetSubEmitterEmitProbability(int index, float emitProbability) => s.subChances[index] = emitProbability;
             public void AddSubEmitter(ParticleSystem subEmitter, ParticleSystemSubEmitterType type, ParticleSystemSubEmitterProperties properties, float emitProbability = 1f)
             {

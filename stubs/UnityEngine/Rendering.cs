@@ -45,7 +45,6 @@ namespace UnityEngine
     public partial class MaterialPropertyBlock
     {
         internal Dictionary<int, object> props = new();
-        public bool isEmpty => props.Count == 0;
         public void Clear() => props.Clear();
         public void SetFloat(int id, float v) => props[id] = v;
         public void SetFloat(string name, float v) => props[Shader.PropertyToID(name)] = v;
@@ -98,7 +97,6 @@ namespace UnityEngine
         [SerializeField] Material shared;
         Material own;
         Dictionary<int, object> block = new();
-        public Material sharedMaterial { get => shared; set => shared = value; }
         // The first read after a material is assigned gives this renderer its own copy.
         public Material material
         {
@@ -114,7 +112,6 @@ namespace UnityEngine
             }
             set => shared = value;
         }
-        public bool HasPropertyBlock() => block.Count > 0;
         public void SetPropertyBlock(MaterialPropertyBlock properties) => block = new(properties.props);
         public void GetPropertyBlock(MaterialPropertyBlock properties) => properties.props = new(block);
     }
@@ -127,7 +124,6 @@ namespace UnityEngine
         [SerializeField] Vector3[] points = new Vector3[2];
         public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
     }
 
     public static partial class RenderSettings

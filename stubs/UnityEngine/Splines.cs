@@ -22,7 +22,6 @@ namespace UnityEngine.Splines
         public int Count => knots.Count;
         public BezierKnot this[int index] { get => knots[index]; set => knots[index] = value; }
         public void Add(BezierKnot knot, TangentMode mode = TangentMode.Broken) { knots.Add(knot); modes.Add(mode); }
-        public TangentMode GetTangentMode(int index) => modes[index];
         public void SetTangentMode(int index, TangentMode mode) => modes[index] = mode;
         public void SetTangentMode(TangentMode mode) { for (int i = 0; i < modes.Count; i++) modes[i] = mode; }
     }
