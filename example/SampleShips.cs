@@ -147,13 +147,15 @@ namespace SpaceWash.Example
             var collector = dirt.AddComponent<WashProgressCollector>();
             order.Set(("_progressCollector", collector));
 
-            // The hull: a 3 x 1.2 x 2 m box whose whole surface starts dirty.
+            // The hull: a 3 x 1.2 x 2 m box whose surface starts dirty but for its underside (-y, UV cell 1,1:
+            // texels 21-42 of rows 32-63), which sits just above the ground where no jet can face it.
             GameObject hull = Part("Hull", dirt.transform, new Vector3(0f, 0.8f, 0.5f));
             hull.tag = "Ship";
             Mesh hullMesh = ShipMesh(new Vector3(3f, 1.2f, 2f), false);
             var mask = new Texture2D(64, 64) { name = "HullDirtMask" };
             var red = new Color32[64 * 64];
             System.Array.Fill(red, new Color32(255, 0, 0, 255));
+            for (int row = 32; row < 64; row++) System.Array.Fill(red, new Color32(0, 0, 0, 255), row * 64 + 21, 22);
             mask.SetPixels32(red);
             mask.Apply();
             var hullCleaner = hull.AddComponent<HullDirtCleaner>();
