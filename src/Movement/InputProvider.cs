@@ -30,6 +30,8 @@ namespace SpaceWash.Movement
         /// <param name="controller">The controller to pass input to</param>
         public void Init(IController controller)
         {
+            // A repeated Init first disables and unsubscribes the previous action set.
+            OnDisable();
             inputSystemActions = new InputSystemActions();
             
             _controller = controller;
@@ -74,6 +76,10 @@ namespace SpaceWash.Movement
             if (!isInitialized || !isSubscribed)
                 return;
 
+            // Disabled before unsubscribing, so the cancel callbacks of held actions still reach
+            // the handlers and nothing stays held on the controller.
+            inputSystemActions.Disable();
+
             inputSystemActions.Player.Move.performed -= OnMove;
             inputSystemActions.Player.Move.canceled -= OnMove;
             
@@ -92,9 +98,6 @@ namespace SpaceWash.Movement
             inputSystemActions.Player.Interact.performed -= OnInteract;
             inputSystemActions.Player.Jump.performed -= OnJump;
             inputSystemActions.Player.Menu.performed -= OnToggleMenu;
-
-            // Disabled after unsubscribing, so no callback reaches a half-removed handler.
-            inputSystemActions.Disable();
             isSubscribed = false;
         }
 

@@ -319,8 +319,8 @@ namespace SpaceWash.Movement
                     // нажатую на клавиатуре (даже если эта сторона против текущего полета).
                     Vector3 targetAirVelocity = Quaternion.Euler(0, currentYaw, 0) * inputVector * airMoveSpeed;
 
-                    // Плавное смещение горизонтальной скорости к цели (без поглощения инерции отрицательным скалярным произведением)
-                    currentVelocity = Vector3.MoveTowards(currentVelocity, targetAirVelocity, airMoveSpeed * 5f * Time.fixedDeltaTime);
+                    // Скорость растёт не выше большей из текущей и воздушной, так что инерция прыжка не гасится
+                    currentVelocity = Vector3.ClampMagnitude(currentVelocity + targetAirVelocity * (5f * Time.fixedDeltaTime), Mathf.Max(currentVelocity.magnitude, airMoveSpeed));
                 }
 
                 currentVelocity.y = airY; // Возвращаем вертикальную скорость

@@ -26,8 +26,8 @@ namespace SpaceWash.UI
             // Detaching first removes the handlers of any previous ship so a reused card never
             // reacts to two orders.
             Detach();
-            currentController = controller;
-            if (controller == null || controller.ShipOrder == null) return;
+            currentController = controller != null && controller.ShipOrder != null ? controller : null;
+            if (currentController == null) return;
 
             controller.ShipOrder.OnFinished += OnShipDestroyed;
             if (_sendBtn != null) _sendBtn.onClick.AddListener(controller.ShipOrder.CheckOrder);

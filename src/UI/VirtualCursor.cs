@@ -115,9 +115,10 @@ namespace SpaceWash.UI
             RaycastResult result2 = _raycastResults[0];
 
             // Only the first hit gets the click; GraphicRaycaster sorts hits so the top-most
-            // graphic comes first.
+            // graphic comes first. The click goes to the nearest handler at or above it, so a
+            // button's label passes it on to the button.
             ExecuteEvents.Execute(
-                result2.gameObject,
+                ExecuteEvents.GetEventHandler<IPointerClickHandler>(result2.gameObject),
                 pointerData,
                 ExecuteEvents.pointerClickHandler
             );

@@ -46,6 +46,10 @@ namespace SpaceWash.Tests
 
             Assert.InRange(Cam(Play.Do("tap space\nwait 0.2\ntap space\nwait 0.25"))[1], 2.5f, 3f);
             Assert.Equal(1.6f, Cam(Play.Do("wait 1.5"))[1], 2);
+
+            // A running jump with the key still held keeps its ground speed in the air.
+            float runX = Cam(Play.Do("press w\nwait 0.3"))[0];
+            Assert.True(Cam(Play.Do("tap space\nwait 0.5\nrelease w"))[0] - runX > 2.4f);
         }
 
         [Theory]

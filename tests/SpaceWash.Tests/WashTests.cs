@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using SpaceWash.Dirt;
 using SpaceWash.Example;
 using SpaceWash.Ships;
+using SpaceWash.UI;
 using UnityEngine;
 using Xunit;
 
@@ -87,6 +88,8 @@ namespace SpaceWash.Tests
             Assert.Contains("Транспорт: Шаттл «Комета»", screen);
             Assert.Contains("Осталось времени: ", screen);
             Play.Do(Wash());
+            // The Send label is a raycast target, as a text is in Unity by default: the click passes on to the button.
+            Play.Find<SpaceShipOrderPlacer>().GetComponentsInChildren<TMPro.TextMeshProUGUI>().First(t => t.name == "SendButtonText").raycastTarget = true;
             screen = Send();
             Assert.Contains("image DirectionArrow", screen);
             Assert.Matches("text Text: (Спасибо|Сойдёт|Блестит|Вот это)", screen);
@@ -103,6 +106,22 @@ namespace SpaceWash.Tests
             Assert.Matches("text Text: (Это, по-вашему|Я потерял)", screen);
             Assert.Equal(reputation - 5f, Game.Reputation);
             Assert.Contains("ReputationNotice(Clone): -5", screen);
+        }
+
+        [Fact]
+        public void ACardGivenAShipWhoseOrderIsNotAssignedYetStaysIdle()
+        {
+            Play.Start("SampleScene");
+            var errors = new System.IO.StringWriter();
+            System.IO.TextWriter stderr = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                new GameObject("Card").AddComponent<SpaceShipOrderPlacer>().Initilize(new GameObject("Ship").AddComponent<ShipController>());
+                Play.Do("wait 0.5");
+            }
+            finally { Console.SetError(stderr); }
+            Assert.DoesNotContain("NullReferenceException", errors.ToString());
         }
 
         [Fact]
