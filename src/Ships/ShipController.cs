@@ -22,7 +22,7 @@ namespace SpaceWash.Ships
         /// Clears the static set on play start, so ships from an earlier play session with domain
         /// reload off are not counted as present.
         /// </summary>
-        [UnityEngine.RuntimeInitializeOnLoadMethodAttribute(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
         private static void ResetPresentShips() { PresentShips.Clear(); }
 
         /// <summary>

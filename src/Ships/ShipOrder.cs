@@ -29,7 +29,7 @@ namespace SpaceWash.Ships
         /// credited and the tip portion of it.</summary>
         public static event Action<ShipOrder, int, int> OrderSettled;
 
-        [UnityEngine.RuntimeInitializeOnLoadMethodAttribute(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
         private static void ResetEvents() { OrderAccepted = null; OrderSettled = null; }
 
         private OrderData _data;
