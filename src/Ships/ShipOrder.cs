@@ -152,10 +152,9 @@ namespace SpaceWash.Ships
             _isFinished = true;
             _isActive = false;
 
-            // Despite its name this is true while elapsed time is still within the reward time.
-            bool rewardTimePassed = _elapsedTime <= _data.MaximumRewardTime;
+            bool withinRewardTime = _elapsedTime <= _data.MaximumRewardTime;
             bool tipCleanliness = CurrentCleanliness >= _data.TipCleanliness;
-            bool receivedTip = success && rewardTimePassed && tipCleanliness;
+            bool receivedTip = success && withinRewardTime && tipCleanliness;
             // Perfect needs a tip condition and a positive tip amount; with TipReward zero a
             // tipped finish is only a Success.
             Outcome = !success ? OrderOutcome.Failed : receivedTip && _data.TipReward > 0
