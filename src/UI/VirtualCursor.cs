@@ -109,16 +109,14 @@ namespace SpaceWash.UI
             // When nothing is hit this returns before Clear, but the list is already empty then.
             if (_raycastResults.Count == 0)
                 return;
-            RaycastResult result1 = _raycastResults[0];
-            print(result1.gameObject.name);
-
-            RaycastResult result2 = _raycastResults[0];
+            RaycastResult result = _raycastResults[0];
+            print(result.gameObject.name);
 
             // Only the first hit gets the click; GraphicRaycaster sorts hits so the top-most
             // graphic comes first. The click goes to the nearest handler at or above it, so a
             // button's label passes it on to the button.
             ExecuteEvents.Execute(
-                ExecuteEvents.GetEventHandler<IPointerClickHandler>(result2.gameObject),
+                ExecuteEvents.GetEventHandler<IPointerClickHandler>(result.gameObject),
                 pointerData,
                 ExecuteEvents.pointerClickHandler
             );
