@@ -150,7 +150,7 @@ namespace SpaceWash.Ships
             // The callback captures this slot and ship, so a late call for an earlier ship is
             // ignored.
             shipController.Initialize(transportData, orderData, customerName, slot.Point, _exitPoint, () => OnShipDeparted(slot, shipController));
-            Instantiate(_order, _clientsPlaceHolder).Initilize(shipController);
+            Instantiate(_order, _clientsPlaceHolder).Initialize(shipController);
             _onShipSpawned?.Invoke();
         }
 

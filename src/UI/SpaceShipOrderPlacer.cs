@@ -21,7 +21,7 @@ namespace SpaceWash.UI
         private ShipController currentController;
         private float nextRefresh;
 
-        public void Initilize(ShipController controller)
+        public void Initialize(ShipController controller)
         {
             // Detaching first removes the handlers of any previous ship so a reused card never
             // reacts to two orders.
@@ -29,7 +29,7 @@ namespace SpaceWash.UI
             currentController = controller != null && controller.ShipOrder != null ? controller : null;
             if (currentController == null) return;
 
-            controller.ShipOrder.OnFinished += OnShipDestroyed;
+            controller.ShipOrder.OnFinished += OnOrderFinished;
             if (_sendBtn != null) _sendBtn.onClick.AddListener(controller.ShipOrder.CheckOrder);
             RefreshView();
         }
@@ -71,11 +71,11 @@ namespace SpaceWash.UI
         private void Detach()
         {
             if (currentController == null || currentController.ShipOrder == null) return;
-            currentController.ShipOrder.OnFinished -= OnShipDestroyed;
+            currentController.ShipOrder.OnFinished -= OnOrderFinished;
             if (_sendBtn != null) _sendBtn.onClick.RemoveListener(currentController.ShipOrder.CheckOrder);
         }
 
-        private void OnShipDestroyed(bool won)
+        private void OnOrderFinished(bool won)
         {
             // The last refresh shows the final state before the card stops tracking the ship.
             RefreshView();

@@ -117,7 +117,7 @@ namespace SpaceWash.Tests
             Console.SetError(errors);
             try
             {
-                new GameObject("Card").AddComponent<SpaceShipOrderPlacer>().Initilize(new GameObject("Ship").AddComponent<ShipController>());
+                new GameObject("Card").AddComponent<SpaceShipOrderPlacer>().Initialize(new GameObject("Ship").AddComponent<ShipController>());
                 Play.Do("wait 0.5");
             }
             finally { Console.SetError(stderr); }
