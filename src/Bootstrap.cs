@@ -29,7 +29,7 @@ namespace SpaceWash
 
             player.Init(waterJet, hoseController);
             inputProvider.Init(player);
-            // Passing true locks or hides the cursor; the exact effect is up to PlayerController.
+            // Passing true frees and shows the cursor, so the game starts with it free.
             player.SetCursorState(true);
         }
     }
