@@ -485,8 +485,7 @@ namespace SpaceWash.Movement
 
         public void ToggleCursorVisibility()
         {
-            bool newVisibility = !Cursor.visible;
-            SetCursorState(newVisibility);
+            SetCursorState(!Cursor.visible);
         }
 
         /// <summary>
