@@ -32,7 +32,7 @@ namespace SpaceWash.Tests
         }
 
         [Fact]
-        public void Job2_ClickCapturesCursor_WalkLookJumpOnceAndLand()
+        public void ClickCapturesCursor_WalkLookJumpOnceAndLand()
         {
             Play.Start("SampleScene");
             string screen = Play.Do("tap mouse-left\npress w\nwait 0.5");
@@ -70,7 +70,7 @@ namespace SpaceWash.Tests
         }
 
         [Fact]
-        public void Job3_HoldingLeftButtonSpraysDrainsJetpacksAndStopsWhenEmpty()
+        public void HoldingLeftButtonSpraysDrainsJetpacksAndStopsWhenEmpty()
         {
             Play.Start("SampleScene");
             var jet = Play.Find<WaterJet>();
@@ -99,7 +99,7 @@ namespace SpaceWash.Tests
         }
 
         [Fact]
-        public void Job4_WheelMovesPressurePercentWithin0To100()
+        public void WheelMovesPressurePercentWithin0To100()
         {
             Play.Start("SampleScene");
             Play.Do("tap mouse-left");
@@ -110,7 +110,7 @@ namespace SpaceWash.Tests
         }
 
         [Fact]
-        public void Job5_RightButtonDrawsPlayerToColumn_HoseSagsWithNearnessAndStraightensFar()
+        public void RightButtonDrawsPlayerToColumn_HoseSagsWithNearnessAndStraightensFar()
         {
             Play.Start("SampleScene");
             Play.Do("tap mouse-left\nwait 0.5");

@@ -1,4 +1,4 @@
-// Jobs 9 and 10: work the days, tutorials; and the rules of days, shift statistics and tutorial steps they rest on.
+// Working the days and the tutorials, and the rules of days, shift statistics and tutorial steps they rest on.
 using System.Linq;
 using System.Reflection;
 using SpaceWash.Dirt;

@@ -1,4 +1,4 @@
-// Jobs 11-14 and 16: campaign ending, ending novel, main menu, endings album, loading screen; and the rules they rest on.
+// The campaign ending, ending novel, main menu, endings album, loading screen; and the rules they rest on.
 using System.Collections.Generic;
 using System.Reflection;
 using SpaceWash.Endings;

@@ -1,4 +1,4 @@
-// Job 15: the settings panel; and the rules it rests on.
+// The settings panel, and the rules it rests on.
 using SpaceWash.Movement;
 using SpaceWash.Settings;
 using UnityEngine;

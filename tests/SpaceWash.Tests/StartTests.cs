@@ -14,7 +14,7 @@ namespace SpaceWash.Tests
             float.Parse(Regex.Match(screen, @"skybox: rotation ([-\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 
         [Fact]
-        public void Job1_SampleSceneStartsWithFullColumnFedJetFreeCursorAndHud()
+        public void SampleSceneStartsWithFullColumnFedJetFreeCursorAndHud()
         {
             Play.Start("SampleScene");
             string screen = Play.Do("wait 0.2");
@@ -41,7 +41,7 @@ namespace SpaceWash.Tests
         }
 
         [Fact]
-        public void Job18_SkyboxTurnsAtItsSpeedWrapsWithin360AndIsRestoredWhenDisabled()
+        public void SkyboxTurnsAtItsSpeedWrapsWithin360AndIsRestoredWhenDisabled()
         {
             Play.Start("SampleScene");
             Assert.Equal(1f, Sky(Play.Do("wait 1")), 1);

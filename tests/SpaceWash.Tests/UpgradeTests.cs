@@ -1,4 +1,4 @@
-// Job 17 (upgrades on the terminal) and the rules of purchases, their effects, buttons and level bars.
+// Upgrades on the terminal, and the rules of purchases, their effects, buttons and level bars.
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -23,7 +23,7 @@ namespace SpaceWash.Tests
         private static float Field(object o, string name) => (float)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         [Fact]
-        public void Job17_MoneyFromAnOrderBuysAnUpgradeWithTheCrosshair()
+        public void MoneyFromAnOrderBuysAnUpgradeWithTheCrosshair()
         {
             WashTests.StartShift();
             Play.Do(WashTests.Wash());

@@ -1,4 +1,4 @@
-// Jobs 6-8 (wash dirt, serve an order, money and reputation counters), the hard landing on a docked ship, and their rules.
+// Washing dirt, serving an order, the money and reputation counters, the hard landing on a docked ship, and their rules.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -67,7 +67,7 @@ namespace SpaceWash.Tests
             Regex.Matches(screen, @"image OrderCard\(Clone\): color \(([\d.]+, [\d.]+, [\d.]+)").Select(m => m.Groups[1].Value).ToArray();
 
         [Fact]
-        public void Job6_SprayingTheDockedShipCleansItsDirtAndRaisesTheCardsCleanliness()
+        public void SprayingTheDockedShipCleansItsDirtAndRaisesTheCardsCleanliness()
         {
             Assert.Contains("text CleanLevelText: Чистота: 0.0%", StartShift());
             var film = Play.Find<DirtCleaner>();
@@ -80,7 +80,7 @@ namespace SpaceWash.Tests
         }
 
         [Fact]
-        public void Job7_ASentWashedShipPaysAndLeavesAndTheNextUnwashedOneFails()
+        public void ASentWashedShipPaysAndLeavesAndTheNextUnwashedOneFails()
         {
             string screen = StartShift();
             Assert.Contains("text Name: " + Regex.Match(screen, @"Заказчик: (\S+)").Groups[1].Value, screen);
@@ -125,7 +125,7 @@ namespace SpaceWash.Tests
         }
 
         [Fact]
-        public void Job8_APaymentShowsItsPopupThenTheCounterRollsToTheNewValue()
+        public void APaymentShowsItsPopupThenTheCounterRollsToTheNewValue()
         {
             StartShift();
             Play.Do(Wash());
@@ -140,7 +140,7 @@ namespace SpaceWash.Tests
         }
 
         [Fact]
-        public void Job2_FallingHardOntoTheDockedShipPlaysTheLandingSoundAndAJumpOnItDoesNot()
+        public void FallingHardOntoTheDockedShipPlaysTheLandingSoundAndAJumpOnItDoesNot()
         {
             StartShift();
             Play.Do("press w\nwait 1.2\nrelease w\nlook 0 -80\npress mouse-left\nwait 5\nrelease mouse-left\npress w\nwait 0.3\nrelease w");
